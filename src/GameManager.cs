@@ -191,6 +191,7 @@ public class GameManager : MonoBehaviour
 
         isStarted = false;
         isAlive = false;
+        Time.timeScale = defaultTimeScale;
 
 
         player.SetActive(false);
@@ -218,6 +219,7 @@ public class GameManager : MonoBehaviour
 
 
         destinationTimeScale = defaultTimeScale;
+        Time.timeScale = defaultTimeScale;
 
         isStarted = false;
         isAlive = true;

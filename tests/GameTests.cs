@@ -127,7 +127,10 @@ public class GameTests
         var gm = Load();
         gm.StartGame();
         gm.increaseScore(7);
+        gm.SlowDown(0.1f, 5);
+        Engine.Run(0.3);
         gm.FinishGame();
+        Assert.Equal(1, Time.timeScale);
         Engine.Run(1.2);
         Assert.Equal("GAME OVER, SCORE: 7\nNEW HIGH SCORE", Text(gm.scoreText).text);
         Assert.Equal(7, PlayerPrefs.GetInt("highscore", 0));
