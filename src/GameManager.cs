@@ -321,7 +321,7 @@ public class GameManager : MonoBehaviour
     }
 
 
-    private void SetWarpSpeed(float clockTimeScale)
+    private void SetWarpSpeed(float speed)
     {
         int count = warpParticleSystem.particleCount;
      
@@ -333,7 +333,7 @@ public class GameManager : MonoBehaviour
             ref ParticleSystem.Particle particle = ref particles[i];
             // Velocity becomes the unit direction times the given value, so that value is used
             // directly as the speed.
-            particle.velocity = particles[i].velocity.normalized * clockTimeScale;
+            particle.velocity = particles[i].velocity.normalized * speed;
         }
         warpParticleSystem.SetParticles(particles, count);
     }
