@@ -333,7 +333,7 @@ public class GameManager : MonoBehaviour
             ref ParticleSystem.Particle particle = ref particles[i];
             // Velocity becomes the unit direction times the given value, so that value is used
             // directly as the speed.
-            particle.velocity = particles[i].velocity.normalized * speed;
+            particle.velocity = particle.velocity.normalized * speed;
         }
         warpParticleSystem.SetParticles(particles, count);
     }
