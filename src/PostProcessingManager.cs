@@ -44,12 +44,12 @@ public class PostProcessingManager : MonoBehaviour {
 
         // Only a stored value of exactly 1 turns an effect on; 0, 2 or any other number turns it
         // off.
-        profile.GetSetting<ChromaticAberration>().active = (settingsChromaticAberration == 1) ? true : false;
-            profile.GetSetting<Bloom>().active = (settingsBloom == 1) ? true : false;
-            profile.GetSetting<Grain>().active = (settingsGrain == 1) ? true : false;
-            profile.GetSetting<Vignette>().active = (settingsVignette == 1) ? true : false;
-            profile.GetSetting<ColorGrading>().active = (settingsColorGrading == 1) ? true : false;
-            profile.GetSetting<AmbientOcclusion>().active = (settingsAmbientOcclusion == 1) ? true : false;
+        profile.GetSetting<ChromaticAberration>().active = settingsChromaticAberration == 1;
+            profile.GetSetting<Bloom>().active = settingsBloom == 1;
+            profile.GetSetting<Grain>().active = settingsGrain == 1;
+            profile.GetSetting<Vignette>().active = settingsVignette == 1;
+            profile.GetSetting<ColorGrading>().active = settingsColorGrading == 1;
+            profile.GetSetting<AmbientOcclusion>().active = settingsAmbientOcclusion == 1;
     }
 
     // Update is called once per frame
